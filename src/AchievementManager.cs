@@ -139,7 +139,9 @@ public class AchievementManager : MonoBehaviour {
     }
 
     public void ResetAchievements () {
-
+        foreach (var achievement in achievements.Values) {
+            achievement.SetAchievement (false);
+        }
     }
 
     public void SetAchievementInfo (GameObject achievement, string title, bool unlocked) {

@@ -67,6 +67,9 @@ public class DoorSystem : MonoBehaviour {
         StartCoroutine(Animations.instance.LerpScale(openScale, 0.3f, doorTransform));
 
         RandomizeSfx(openSound);
+
+        open = true;
+        closeCooldown = Time.time + 3f;
     }
 
     void CloseFront() {
@@ -75,6 +78,8 @@ public class DoorSystem : MonoBehaviour {
         StartCoroutine(Animations.instance.LerpScale(openScale, 0.3f, doorTransform));
 
         RandomizeSfx(closeSound);
+
+        open = false;
     }
 
     void OnTriggerEnter2D(Collider2D item) {

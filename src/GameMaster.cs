@@ -190,14 +190,17 @@ public class GameMaster : MonoBehaviour {
 
 		StartCoroutine(SpawnEnemyAndIngredient());
 		StartCoroutine(ShowMessage("Search Ingredients and take to nearest bakery to gain advantage over Ponchkis side"));
+		countdown = gameCountdown;
 		StartCoroutine(GameTimer());
 
-		countdown = gameCountdown;
 		gameStart = true;
 	}
 
 	private IEnumerator ShowRestart(string mess, bool newScore) {
-		GameObject.FindGameObjectWithTag("Player").GetComponent<Player>().DamagePlayer(999999);
+		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if ( player ) {
+			player.GetComponent<Player>().DamagePlayer(999999);
+		}
 		guiPlay.SetActive(false);
 		guiStory.SetActive(false);
 		guiRestart.SetActive(true);
@@ -390,7 +393,7 @@ public class GameMaster : MonoBehaviour {
 		StartCoroutine(SpawnEnemyAndIngredient());
 	}
 
-	public void SpawnIngredientOnRandomPoint(string ingredientName="flour") {
+	public void SpawnIngredientOnRandomPoint(string ingredientName="Flour") {
 		SpawnIngredient(null, ingredientName);
 	}
 
@@ -437,7 +440,7 @@ public class GameMaster : MonoBehaviour {
 
 		if ( ingredientName != null) {
 			foreach (Transform ingr in Ingredients) {
-				if ( ingr.tag.Contains(ingredientName) ) {
+				if ( ingr.name.Contains(ingredientName) ) {
 					Instantiate(ingr, spawnpoint.position, Quaternion.identity);
 					spawnedIngredients++;
 				}

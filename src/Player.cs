@@ -39,6 +39,7 @@ public class Player : MonoBehaviour {
 
 	void Start()
 	{
+		lastPosition = transform.position;
 		StartCoroutine(DistanceTraveled());
 	}
 
@@ -230,7 +231,7 @@ public class Player : MonoBehaviour {
 	IEnumerator DistanceTraveled()
 	{
 		// Every 5 seconds, adds whole units moved since the last sample. The first sample measures
-		// from the origin, because lastPosition starts at zero.
+		// from where the player started.
 		GameStats.instance.Increment ("distanceTravelled", (int) Vector2.Distance(transform.position, lastPosition));
 		lastPosition = transform.position;
 		yield return new WaitForSeconds (5f);

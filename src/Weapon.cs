@@ -103,9 +103,9 @@ public class Weapon : MonoBehaviour {
 	private void Shoot()
 	{
 		if (reloading) { return; }
-		// With no rounds left the shot still goes out, and emptyMagazine starts a reload on the
-		// next FixedUpdate.
-		if (roundsInMagazine > 0) { roundsInMagazine--; } else { emptyMagazine = true; }
+		// With no rounds left no shot goes out, and emptyMagazine starts a reload on the next
+		// FixedUpdate.
+		if (roundsInMagazine > 0) { roundsInMagazine--; } else { emptyMagazine = true; return; }
 
 		Vector2 firePointPosition = new Vector2 (firePoint.position.x, firePoint.position.y);
 		Vector2 fireEndpointPosition = new Vector2 (fireEndpoint.position.x, fireEndpoint.position.y);

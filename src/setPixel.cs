@@ -21,7 +21,7 @@ public class setPixel : MonoBehaviour {
 		{
 			for (int w = 0; w < texture2d.width; w++)
 			{
-				if (copiedTexture.GetPixel(w,h) == new Color(0,255,0)) {
+				if (copiedTexture.GetPixel(w,h) == new Color(0,1,0)) {
 					texture2d.SetPixel(w, h, Color.red);
 				} else {
 					texture2d.SetPixel(w, h, copiedTexture.GetPixel(w, h));
