@@ -45,6 +45,7 @@ public static class NightScene
         Transform tommyGun = Prefab(Gun("TommyGun", 10, 30, whatToHit, bulletHit, bulletHoles, muzzleFlash));
         GameObject cart = Box(Make("Cart", null, 0, 0, "Cart", "Ground", typeof(Cart), typeof(Pocket), typeof(Rigidbody2D), typeof(AudioSource)), 1.6f, 0.6f);
         cart.GetComponent<Cart>().cartSound = Clip("cartSound");
+        cart.GetComponent<Rigidbody2D>().mass = 5;
         Make("Pocket", cart.transform, 0, 0.5f, "Untagged", "Pocket", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().isKinematic = true;
         Prefab(cart);
         Transform achievementPrefab = Prefab(Message("Achievement")), achievementMessage = Prefab(Message("AchievementMessage")), upgradeMessage = Prefab(Message("UpgradeMessage"));

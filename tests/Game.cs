@@ -11,13 +11,17 @@ static class Game
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "donuts-prefs-" + Guid.NewGuid() + ".txt"));
         UnityEngine.Random.InitState(seed);
-        Engine.Load(() => NightScene.Build(false));
+        Reload();
     }
 
-    // A new scene with the story skipped: the night has begun.
-    public static void Night(int seed = 1)
+    // A fresh scene on the same PlayerPrefs.
+    public static void Reload(bool touch = false) => Engine.Load(() => NightScene.Build(touch));
+
+    // A new scene with the story skipped: the night has begun, with enemies spawning or none.
+    public static void Night(int seed = 1, bool enemies = true)
     {
         New(seed);
+        if (!enemies) GameMaster.instance.maxEnemiesOnMap = -1;
         Tap("Cancel");
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: a plain 2D physics. Shapes are axis-aligned boxes (rotation
 // ignored, a circle counts as its box), there is no friction, and two moving bodies don't push
-// each other apart, but one landing on another is held on top of it.
+// each other apart, but one landing on a heavier one is held on top of it.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -202,7 +202,7 @@ namespace UnityEngine
         }
 
         // Pushes a moving body out of a fixed shape along the axis of least overlap, or up out of
-        // a moving one it has landed on, and takes away its speed into it.
+        // a heavier moving one it has landed on, and takes away its speed into it.
         static void Solve(Shape a, Shape b)
         {
             float ox = Mathf.Min(a.max.x, b.max.x) - Mathf.Max(a.min.x, b.min.x);
@@ -210,7 +210,7 @@ namespace UnityEngine
             if (ox <= 0 || oy <= 0) return;
             float dx = Mathf.Sign(a.min.x + a.max.x - b.min.x - b.max.x), dy = Mathf.Sign(a.min.y + a.max.y - b.min.y - b.max.y);
             Vector2 push;
-            if (b.Dynamic) { if (ox < oy || dy < 0) return; push = new Vector2(0, oy); }
+            if (b.Dynamic) { if (ox < oy || dy < 0 || b.body.mass <= a.body.mass) return; push = new Vector2(0, oy); }
             else push = ox < oy ? new Vector2(dx * ox, 0) : new Vector2(0, dy * oy);
             Move(a.body, push);
             a.min += push; a.max += push;
