@@ -25,14 +25,23 @@ static class Game
         Tap("Cancel");
     }
 
+    // A press that is down for one frame, one with a fixed step, as FixedUpdate reads it too.
     public static void Tap(string name)
     {
+        while (Time.fixedTime + Time.fixedDeltaTime > Time.time + 1 / 60f + 1e-4f) Engine.Step();
         Input.Press(name);
         Engine.Step();
         Input.Release(name);
     }
 
     public static void Run(float seconds) => Engine.Run(seconds);
+
+    // The mouse over a point of the world, as the main camera sees it now.
+    public static void Aim(Vector3 at)
+    {
+        Vector3 camera = Camera.main.transform.position;
+        Input.mousePosition = new Vector3(640 + (at.x - camera.x) * 72, 360 + (at.y - camera.y) * 72, 0);
+    }
     public static GameObject Find(string path) => GameObject.Find(path);
     public static T Get<T>(string path) => GameObject.Find(path).GetComponent<T>();
     public static string Text(string path) => Get<UnityEngine.UI.Text>(path).text;
