@@ -409,7 +409,7 @@ public class GameMaster : MonoBehaviour {
 
 	public void SpawnEnemy(Transform spawnpoint=null) {
 		int enemyCount = spawnedEnemies - killedEnemies;
-		if ( enemyCount > maxEnemiesOnMap ) {
+		if ( enemyCount >= maxEnemiesOnMap ) {
 			return;
 		}
 
@@ -430,7 +430,7 @@ public class GameMaster : MonoBehaviour {
 
 	public void SpawnIngredient(Transform spawnpoint=null, string ingredientName=null) {
 		int ingrCount = spawnedIngredients - killedIngredients;
-		if ( ingrCount > maxIngredientsOnMap ) {
+		if ( ingrCount >= maxIngredientsOnMap ) {
 			return;
 		}
 

@@ -79,8 +79,8 @@ public class PlayerTests
         Transform player = PlayerAt(20, 2);
         var cart = Object.Instantiate(UpgradeManager.instance.Upgrades[1], new Vector3(20, 0.3f, 0), Quaternion.identity);
         Game.Run(0.5f);
-        cart.GetComponent<Rigidbody2D>().velocity = new Vector2(2, 0);
-        Game.Run(1);
+        cart.GetComponent<Rigidbody2D>().velocity = new Vector2(4, 0);
+        Game.Run(1.2f);
         Assert.InRange(player.position.x, 21.6f, 22.4f);
         Assert.InRange(player.position.y, 1.1f, 1.3f);
 

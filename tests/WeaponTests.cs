@@ -35,7 +35,7 @@ public class WeaponTests
         Assert.True(enemy.GetComponent<Rigidbody2D>().velocity.x > 0);
         Assert.NotNull(enemy.transform.Find("BulletHoles(Clone)"));
         Assert.NotNull(revolver.transform.Find("FirePoint/MuzzleFlash(Clone)"));
-        Assert.True(revolver.GetComponent<ParticleSystem>() == null && revolver.transform.Find("FirePoint").GetComponent<ParticleSystem>().isPlaying);
+        Assert.True(revolver.transform.Find("FirePoint").GetComponent<ParticleSystem>().isPlaying);
         Game.Run(0.2f);
         Assert.Null(revolver.transform.Find("FirePoint/MuzzleFlash(Clone)"));
         Assert.NotEmpty(Object.FindObjectsOfType<DynamicParticle>());

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: a plain 2D physics. Shapes are axis-aligned boxes (rotation
-// ignored, a circle counts as its box), there is no friction, and two moving bodies don't push
-// each other apart, but one landing on a heavier one is held on top of it.
+// ignored, a circle counts as its box), two moving bodies don't push each other apart, but one
+// landing on a heavier one is held on top of it, and a body standing on a fixed shape is slowed by
+// Unity's default friction of 0.4.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -111,7 +112,7 @@ namespace UnityEngine
     {
         public static Vector2 gravity = new Vector2(0, -9.81f);
         static readonly bool[,] ignored = new bool[32, 32];
-        const float Touch = 0.01f;
+        const float Touch = 0.01f, Friction = 0.4f;
 
         class Shape
         {
@@ -171,7 +172,7 @@ namespace UnityEngine
             foreach (Shape s in shapes) s.collider.Bounds(out s.min, out s.max);
             foreach (Shape a in shapes.Where(s => s.Dynamic && !s.collider.isTrigger && !jointed.Contains(s.body)))
                 foreach (Shape b in shapes)
-                    if (b.body != a.body && !b.collider.isTrigger && !Ignored(a, b)) Solve(a, b);
+                    if (b.body != a.body && !b.collider.isTrigger && !Ignored(a, b)) Solve(a, b, dt);
             foreach (Shape s in shapes) s.collider.Bounds(out s.min, out s.max);
 
             var now = new Dictionary<(Collider2D, Collider2D), Contact>();
@@ -203,7 +204,7 @@ namespace UnityEngine
 
         // Pushes a moving body out of a fixed shape along the axis of least overlap, or up out of
         // a heavier moving one it has landed on, and takes away its speed into it.
-        static void Solve(Shape a, Shape b)
+        static void Solve(Shape a, Shape b, float dt)
         {
             float ox = Mathf.Min(a.max.x, b.max.x) - Mathf.Max(a.min.x, b.min.x);
             float oy = Mathf.Min(a.max.y, b.max.y) - Mathf.Max(a.min.y, b.min.y);
@@ -217,6 +218,7 @@ namespace UnityEngine
             Vector2 v = a.body.velocity;
             if (push.x * v.x < 0) v.x = 0;
             if (push.y * v.y < 0) v.y = 0;
+            if (push.y > 0 && !b.Dynamic) v.x = Vector3.MoveTowards(new Vector3(v.x, 0), Vector3.zero, Friction * -gravity.y * dt).x;
             a.body.velocity = v;
         }
 
