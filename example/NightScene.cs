@@ -41,8 +41,9 @@ public static class NightScene
             Prefab(Box(Make(n, null, 0, 0, "Ingredient", "Default", typeof(Rigidbody2D), typeof(SpriteRenderer)), 0.4f, 0.4f))).ToArray();
         Transform clock = Prefab(Box(Make("Clock", null, 0, 0, "Clock", "Default", typeof(SpriteRenderer)), 0.5f, 0.5f));
         int whatToHit = Layer("Default") | Layer("Ground") | Layer("Enemy");
-        Transform revolver = Prefab(Gun("Revolver", 0, 6, whatToHit, bulletHit, bulletHoles, muzzleFlash));
-        Transform tommyGun = Prefab(Gun("TommyGun", 10, 30, whatToHit, bulletHit, bulletHoles, muzzleFlash));
+        Transform trail = Prefab(Make("BulletTrail", null, 0, 0, "Untagged", "NoCollision", typeof(MoveTrail), typeof(SpriteRenderer)));
+        Transform revolver = Prefab(Gun("Revolver", 0, 6, whatToHit, bulletHit, bulletHoles, muzzleFlash, trail));
+        Transform tommyGun = Prefab(Gun("TommyGun", 10, 30, whatToHit, bulletHit, bulletHoles, muzzleFlash, trail));
         GameObject cart = Box(Make("Cart", null, 0, 0, "Cart", "Ground", typeof(Cart), typeof(Pocket), typeof(Rigidbody2D), typeof(AudioSource)), 1.6f, 0.6f);
         cart.GetComponent<Cart>().cartSound = Clip("cartSound");
         cart.GetComponent<Rigidbody2D>().mass = 5;
@@ -250,7 +251,7 @@ public static class NightScene
         return go;
     }
 
-    static GameObject Gun(string name, float fireRate, int magazine, int whatToHit, Transform hit, Transform holes, Transform flash)
+    static GameObject Gun(string name, float fireRate, int magazine, int whatToHit, Transform hit, Transform holes, Transform flash, Transform trail)
     {
         GameObject go = Make(name, null, 0, 0, "Weapon", "Default", typeof(Rigidbody2D));
         Make("Sprite", go.transform, 0, 0, "Untagged", "Default", typeof(Animator), typeof(SpriteRenderer));
@@ -258,7 +259,7 @@ public static class NightScene
         Make("FireEndpoint", go.transform, 1.3f, 0.05f);
         Weapon weapon = Box(go, 0.4f, 0.2f).AddComponent<Weapon>();
         weapon.fireRate = fireRate; weapon.magazineCapacity = magazine; weapon.whatToHit = whatToHit;
-        weapon.BulletHitPrefab = hit; weapon.BulletHolesPrefab = holes; weapon.MuzzleFlashPrefab = flash;
+        weapon.BulletHitPrefab = hit; weapon.BulletHolesPrefab = holes; weapon.MuzzleFlashPrefab = flash; weapon.BulletTrailPrefab = trail;
         weapon.shootSound = Clip("shootSound"); weapon.reloadSound = Clip("reloadSound");
         return go;
     }

@@ -7,20 +7,20 @@ using UnityEngine;
 // Builds the night scene as the example does, with a PlayerPrefs file of its own, and drives it.
 static class Game
 {
-    public static void New(int seed = 1)
+    public static void New(int seed = 1, bool touch = false)
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "donuts-prefs-" + Guid.NewGuid() + ".txt"));
         UnityEngine.Random.InitState(seed);
-        Reload();
+        Reload(touch);
     }
 
     // A fresh scene on the same PlayerPrefs.
     public static void Reload(bool touch = false) => Engine.Load(() => NightScene.Build(touch));
 
     // A new scene with the story skipped: the night has begun, with enemies spawning or none.
-    public static void Night(int seed = 1, bool enemies = true)
+    public static void Night(int seed = 1, bool enemies = true, bool touch = false)
     {
-        New(seed);
+        New(seed, touch);
         if (!enemies) GameMaster.instance.maxEnemiesOnMap = -1;
         Tap("Cancel");
     }
