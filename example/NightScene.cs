@@ -89,7 +89,7 @@ public static class NightScene
         // The street.
         Box(Make("Ground", null, 0, -0.5f, "Untagged", "Ground"), 100, 1);
         foreach (float x in new[] { -50f, 50f }) Box(Make("Wall", null, x, 5, "Untagged", "Ground"), 1, 10);
-        Box(Make("Ladder", null, -10, 3, "Untagged", "Ladder"), 1, 6, true);
+        Box(Make("Ladder", null, -46, 3, "Untagged", "Ladder"), 1, 6, true);
         Box(Make("Stairs", null, 44, 1, "Stairs", "Stairs"), 3, 2, true);
         Box(Make("Obstacle", null, -15, 0.4f, "Untagged", "Ground"), 1, 0.8f);
         Bakery("DonutsBakery", -25);

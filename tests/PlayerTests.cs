@@ -57,7 +57,7 @@ public class PlayerTests
     [Fact]
     public void The_ladder_is_climbed_up_and_down_and_jumped_off()
     {
-        Transform player = PlayerAt(-10, 1);
+        Transform player = PlayerAt(-46, 1);
         Input.SetAxis("Vertical", 1);
         Game.Run(0.3f);
         Assert.True(player.position.y > 2.5f);

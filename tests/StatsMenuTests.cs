@@ -39,12 +39,13 @@ public class StatsMenuTests
     public void Distance_is_measured_from_where_the_player_starts()
     {
         Game.New();
-        Object.Instantiate(GameMaster.instance.playerPrefab, new Vector3(30, 0.6f, 0), Quaternion.identity);
+        Object.Instantiate(GameMaster.instance.playerPrefab, new Vector3(10, 0.6f, 0), Quaternion.identity);
         Game.Run(0.1f);
         Assert.Equal(0, GameStats.instance.Get("distanceTravelled"));
-        Input.SetAxis("Horizontal", -1);
+        Input.SetAxis("Horizontal", 1);
         Game.Run(5);
-        Assert.InRange(GameStats.instance.Get("distanceTravelled"), 45, 50);
+        Assert.Equal(49.2f, Game.Player.transform.position.x, 1);
+        Assert.Equal(39, GameStats.instance.Get("distanceTravelled"));
     }
 
     [Fact]
