@@ -62,11 +62,13 @@ public class EnemyTests
         gm.SpawnEnemyOrIngredient();
         Assert.Equal(2, GameObject.FindGameObjectsWithTag("Enemy").Length);
 
+        int Flour() => GameObject.FindGameObjectsWithTag("Ingredient").Count(i => i.name == "Flour(Clone)");
+        int flour = Flour();
         gm.maxIngredientsOnMap = GameObject.FindGameObjectsWithTag("Ingredient").Length + 1;
         gm.SpawnIngredientOnRandomPoint();
         gm.SpawnIngredient();
         Assert.Equal(gm.maxIngredientsOnMap, GameObject.FindGameObjectsWithTag("Ingredient").Length);
-        Assert.NotNull(GameObject.Find("Flour(Clone)"));
+        Assert.Equal(flour + 1, Flour());
 
         Transform point = Game.Find("EnemySpawnPoint").transform;
         for (int i = 0; i < 4; i++) gm.SpawnLittleEnemy(point);
