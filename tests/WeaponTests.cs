@@ -103,15 +103,21 @@ public class WeaponTests
         Assert.InRange(Shots(tommyGun), 9, 11);
     }
 
-    [Fact]
-    public void J09_a_thrown_spear_turns_along_its_flight_sticks_kills_an_enemy_and_goes()
+    // The player walked onto the spear and aims right.
+    static Spear SpearInHand()
     {
         Game.Night(enemies: false);
         Transform player = Game.Player.transform;
         player.position = new Vector3(7, 0.6f, 0);
         Game.Aim(player.position + new Vector3(10, 0, 0));
         Game.Run(0.3f);
-        Spear spear = Game.Find("Spear").GetComponent<Spear>();
+        return Game.Find("Spear").GetComponent<Spear>();
+    }
+
+    [Fact]
+    public void J09_a_thrown_spear_turns_along_its_flight_sticks_and_goes()
+    {
+        Spear spear = SpearInHand();
         Assert.True(spear.inArm);
         Game.Tap("Fire1");
         Assert.Null(spear.transform.parent);
@@ -131,17 +137,13 @@ public class WeaponTests
     [Fact]
     public void A_spear_kills_the_enemy_it_hits()
     {
-        Game.Night(enemies: false);
-        Transform player = Game.Player.transform;
-        player.position = new Vector3(7, 0.6f, 0);
-        Game.Aim(player.position + new Vector3(10, 0, 0));
-        Game.Run(0.3f);
+        Spear spear = SpearInHand();
         Enemy enemy = EnemyAt(8.3f);
         enemy.GetComponent<EnemyAI>().stopMoving = true;
         Game.Tap("Fire1");
         Game.Run(0.3f);
         Assert.True(enemy.enemyStats.Killed);
-        Assert.Same(enemy.transform, Game.Find("Spear").transform.parent);
+        Assert.Same(enemy.transform, spear.transform.parent);
     }
 
     [Fact]
