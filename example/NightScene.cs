@@ -103,7 +103,7 @@ public static class NightScene
         flat.GetComponent<FlatSystem>().switchSound = Clip("switchSound");
         Make("Fog", flat.transform, 0, 0, "Untagged", "Ignore Raycast", typeof(SpriteRenderer));
         Make("LampLight", Make("Lamp", Make("Lamp", flat.transform, 0, 1.5f).transform).transform, 0, 0, "Untagged", "Default", typeof(Light));
-        Make("Windows", flat.transform, 0, 0, "Untagged", "Windows", typeof(SpriteRenderer));
+        Make("Windows", flat.transform, 0, 0, "Untagged", "Windows", typeof(SpriteRenderer)).SetActive(false);
         Door("SideDoor", -6, false);
         Door("FrontDoor", 5, true);
 

@@ -196,6 +196,7 @@ public class PlayerTests
         Game.Run(0.2f);
         Assert.False(lamp.enabled);
 
+        Assert.False(flat.Find("Windows").gameObject.activeSelf);
         Object.Instantiate(GameMaster.instance.Enemies[0], new Vector3(38, 1, 0), Quaternion.identity);
         Game.Run(0.1f);
         Assert.True(flat.Find("Windows").gameObject.activeSelf);
