@@ -27,7 +27,7 @@ public static class Program
             float F(int i) => float.Parse(w[i], CultureInfo.InvariantCulture);
             switch (w[0])
             {
-                case "wait": for (int i = (int)Math.Round(F(1) * 60); i > 0 && !Engine.quit; i--) Step(); break;
+                case "wait": for (int i = (int)Math.Round(F(1) * Engine.FrameRate); i > 0 && !Engine.quit; i--) Step(); break;
                 case "press": Input.Press(w[1]); break;
                 case "release": Input.Release(w[1]); break;
                 case "axis": Input.SetAxis(w[1], F(2)); break;

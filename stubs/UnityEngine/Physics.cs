@@ -218,7 +218,7 @@ namespace UnityEngine
             Vector2 v = a.body.velocity;
             if (push.x * v.x < 0) v.x = 0;
             if (push.y * v.y < 0) v.y = 0;
-            if (push.y > 0 && !b.Dynamic) v.x = Vector3.MoveTowards(new Vector3(v.x, 0), Vector3.zero, Friction * -gravity.y * dt).x;
+            if (push.y > 0 && !b.Dynamic) v.x = Mathf.Sign(v.x) * Mathf.Max(Mathf.Abs(v.x) - Friction * -gravity.y * dt, 0);
             a.body.velocity = v;
         }
 
