@@ -28,6 +28,7 @@ public class ArmRotation : MonoBehaviour {
 
         } else {
             mousePosition = Camera.main.ScreenToWorldPoint (Input.mousePosition) - transform.position;
+            mousePosition.z = 0;
             mousePosition.Normalize ();
             y = mousePosition.y;
             x = mousePosition.x;

@@ -307,6 +307,7 @@ public class GameMaster : MonoBehaviour {
 			newHighScore = true;
 			GameStats.instance.Set("playerHighScore", bakedDonuts);
 		}
+		GameStats.instance.SaveStats();
 
 
 		if ( bakedDonuts > bakedEnemies) {
@@ -466,14 +467,14 @@ public class GameMaster : MonoBehaviour {
 	}
 
 	public IEnumerator RespawnPlayer(int respawn=0) {
-		if ( gameEnd == true ) {
-			yield break;
-		}
-
 		if ( respawn == 0) {
 			respawn = playerSpawnDelay;
 		}
 		yield return new WaitForSeconds(respawn);
+
+		if ( gameEnd == true ) {
+			yield break;
+		}
 		spawnedDonuts++;
 		Instantiate(playerPrefab, spawnPoint.position, spawnPoint.rotation);
 	}

@@ -30,8 +30,7 @@ public class GameStats : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Called before the total changes, so it compares the previous value against a strict
-	/// threshold.
+	/// Called after the total changes, so it compares the new value against a strict threshold.
 	/// </summary>
 	void CheckAchievement(string key){
 		if (key == "distanceTravelled" && this.gamestats["distanceTravelled"] > 5000) {
@@ -77,23 +76,24 @@ public class GameStats : MonoBehaviour {
 	}
 
 	public int Increment(string key, int by = 1){
-		CheckAchievement (key);
 		// Returns the new total, e.g. 10 incremented by 3 gives 13; an unknown key throws
 		// KeyNotFoundException.
-		return this.gamestats [key] += by;
+		this.gamestats [key] += by;
+		CheckAchievement (key);
+		return this.gamestats [key];
 	}
 
 	public void Set( string key, int value ){
-		CheckAchievement (key);
 		// An unknown key is added here rather than rejected, and SaveStats will write it too.
 		this.gamestats [key] = value;
+		CheckAchievement (key);
 	}
 
 	public int Get(string key){
 		return this.gamestats[key];
 	}
 
-	void SaveStats(){
+	public void SaveStats(){
 		foreach (KeyValuePair<string,int> KeyValue in gamestats) {
 			PlayerPrefs.SetInt (KeyValue.Key, KeyValue.Value);
 		}

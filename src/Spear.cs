@@ -10,17 +10,27 @@ public class Spear : MonoBehaviour {
 	public AudioClip throwSound;
 
 	private bool flying = false;
+	private bool fire;
 
 	void Awake()
 	{
 		rb = GetComponent<Rigidbody2D> ();
 	}
 
+	void Update()
+	{
+		// The press is latched in Update so it isn't lost between physics steps.
+		if (!fire) {
+			fire = Input.GetButtonDown ("Fire1");
+		}
+	}
+
 	void FixedUpdate()
 	{
-		if (inArm && Input.GetButtonDown ("Fire1")) {
+		if (inArm && fire) {
 			Throw ();
 		}
+		fire = false;
 
 		if (flying) {
 			// Scaling by localScale.x mirrors the velocity for flipped spears, so the tip points
@@ -39,6 +49,7 @@ public class Spear : MonoBehaviour {
 		// Facing must be read before unparenting, because the parent is the arm holding
 		// ArmRotation.
 		Vector2 dir = transform.parent.GetComponent<ArmRotation> ().armRight ? Vector2.right : Vector2.left;
+		transform.root.GetComponent<Player> ().playerStats.Armed = false;
 		transform.parent = null;
 		// An impulse of (±2, 1) gives the throw an upward arc.
 		rb.AddForce (new Vector2(dir.x, 0.5f) * 2, ForceMode2D.Impulse);

@@ -33,6 +33,7 @@ public class Weapon : MonoBehaviour {
 	private Transform firePoint;
 	private Transform fireEndpoint;
 	private bool	shootRecoil = false;
+	private bool	fire;
 
 	private Transform parent;
 	
@@ -45,6 +46,7 @@ public class Weapon : MonoBehaviour {
 			// With the joystick present, shots come only from its move events; FixedUpdate skips
 			// button input.
 			joystick.ControllerMovedEvent += ControllerMoved;
+			joystick.FingerLiftedEvent += FingerLifted;
 		}
 
 		recoilAnim = transform.FindChild ("Sprite").GetComponent<Animator>();
@@ -71,13 +73,29 @@ public class Weapon : MonoBehaviour {
 		}
 	}
 
+	void FingerLifted(CNAbstractController obj)
+	{
+		// A semi-auto weapon (fireRate 0) fires once a push of the stick, as once a press of Fire1.
+		if (fireRate == 0) {
+			timeToFire = 0;
+		}
+	}
+
+	void Update()
+	{
+		// The press is latched in Update so it isn't lost between physics steps.
+		if (!fire) {
+			fire = Input.GetButtonDown ("Fire1");
+		}
+	}
+
 	void FixedUpdate () {
 
 		if (cnJoystick == null) {
 
 			// semi-auto
 			if (fireRate == 0) {
-				if (inArm && Input.GetButtonDown ("Fire1")) {
+				if (inArm && fire) {
 					Shoot ();			
 				}
 			} else {
@@ -88,6 +106,7 @@ public class Weapon : MonoBehaviour {
 				}
 			}
 		}
+		fire = false;
 		// ShootEffect only sets the flag, and the recoil reset starts here to clear Fire 0.1
 		// seconds later.
 		if (shootRecoil) {
@@ -114,6 +133,7 @@ public class Weapon : MonoBehaviour {
 		RaycastHit2D hit = Physics2D.Raycast (firePointPosition, fireEndpointPosition - firePointPosition, maxShootRange, whatToHit);
 	
 		ShootEffect();
+		Instantiate (BulletTrailPrefab, firePoint.position, Quaternion.FromToRotation (Vector3.right, fireEndpointPosition - firePointPosition));
 		Debug.DrawLine (firePoint.position, hit.point, Color.red);
 
 		// Enemies get bullet holes instead of the generic hit effect.

@@ -25,13 +25,15 @@ static class Game
         Tap("Cancel");
     }
 
-    // A press that is down for one frame, one with a fixed step, as FixedUpdate reads it too.
-    public static void Tap(string name)
+    // A press that is down for one frame, one with a fixed step (or, onFixedStep false, one with
+    // none), then the frames until a fixed step has used what Update latched.
+    public static void Tap(string name, bool onFixedStep = true)
     {
-        while (Time.fixedTime + Time.fixedDeltaTime > Time.time + 1 / 60f + 1e-4f) Engine.Step();
+        while (Time.fixedTime + Time.fixedDeltaTime > Time.time + 1 / 60f + 1e-4f == onFixedStep) Engine.Step();
         Input.Press(name);
         Engine.Step();
         Input.Release(name);
+        for (float fixedTime = Time.fixedTime; Time.timeScale > 0 && Time.fixedTime == fixedTime;) Engine.Step();
     }
 
     public static void Run(float seconds) => Engine.Run(seconds);

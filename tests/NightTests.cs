@@ -92,6 +92,7 @@ public class NightTests
         Assert.NotEmpty(Game.Text("GuiCanvas/Restart/Message/" + message + "/Text"));
         Assert.Equal(new[] { message }, new[] { "Super", "Good", "Bad" }.Where(m => Game.Find("GuiCanvas/Restart/Message/" + m) != null));
         Assert.Equal(newScore, Game.Find("GuiCanvas/Restart/Stats/NewHighScore") != null);
+        Master.Restart();
         Assert.Equal(newScore ? donuts : highScore, GameStats.instance.Get("playerHighScore"));
     }
 
@@ -100,7 +101,9 @@ public class NightTests
     {
         Game.New();
         Master.gameCountdown = 1;
+        Master.playerSpawnDelay = 1;
         Game.Tap("Cancel");
+        Game.Run(1.5f);
         Game.Player.GetComponent<Player>().DamagePlayer(100);
         Game.Run(5);
         Assert.Null(Game.Player);

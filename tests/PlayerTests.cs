@@ -98,10 +98,10 @@ public class PlayerTests
         Game.Run(0.1f);
         Assert.False(arm.armRight);
         Assert.Equal(-1, arm.transform.localScale.x);
-        Input.mousePosition = new Vector3(1280, 1000, 0);
+        Game.Aim(arm.transform.position + new Vector3(0.5f, 3, 0));
         Game.Run(0.1f);
         Assert.True(arm.armRight);
-        Assert.True(arm.transform.rotation.angleZ > 10);
+        Assert.InRange(arm.transform.rotation.angleZ, 85, 90);
 
         Input.SetAxis("Horizontal", 1);
         Game.Run(2);

@@ -13,15 +13,13 @@ public class StatsMenuTests
     {
         Game.New();
         Assert.Equal(0, GameStats.instance.Get("jumpsCount"));
-        PlayerPrefs.SetInt("jumpsCount", 1001);
+        PlayerPrefs.SetInt("jumpsCount", 1000);
         Game.Reload();
         Game.Tap("Cancel");
         Game.Run(1);
         Game.Tap("Jump");
-        Game.Run(2);
-        Game.Tap("Jump");
         Game.Run(0.1f);
-        Assert.Equal(1003, GameStats.instance.Get("jumpsCount"));
+        Assert.Equal(1001, GameStats.instance.Get("jumpsCount"));
         Assert.Equal(new[] { "Jumper" }, Popups.Cast<Transform>().Select(p => p.GetChild(0).GetComponent<Text>().text));
         Assert.Equal(1, PlayerPrefs.GetInt("GM_Jumper"));
         Assert.Equal("achievementSound", Game.Get<AudioSource>("GM").played.Single().name);
@@ -32,7 +30,7 @@ public class StatsMenuTests
         Assert.Equal("Runner", Popups.GetChild(0).GetChild(0).GetComponent<Text>().text);
         GameMaster.instance.ExitGame();
         Assert.True(Engine.quit);
-        Assert.Contains("jumpsCount=1003", File.ReadAllLines(System.Environment.GetEnvironmentVariable("PLAYERPREFS_FILE")));
+        Assert.Contains("jumpsCount=1001", File.ReadAllLines(System.Environment.GetEnvironmentVariable("PLAYERPREFS_FILE")));
     }
 
     [Fact]
@@ -164,5 +162,12 @@ public class StatsMenuTests
         Game.Run(1);
         Weapon gun = player.GetComponentInChildren<Weapon>();
         Assert.Contains(gun.GetComponent<AudioSource>().played, c => c.name == "shootSound");
+
+        Object.Instantiate(UpgradeManager.instance.Upgrades[0], player.position, Quaternion.identity);
+        Game.Run(1);
+        Game.Get<CNJoystick>("CNJoystick2").Touch(0, 0);
+        Game.Get<CNJoystick>("CNJoystick2").Touch(1, 0);
+        Game.Run(1);
+        Assert.Equal(2, player.GetComponentInChildren<Weapon>().GetComponent<AudioSource>().played.Count);
     }
 }

@@ -36,6 +36,7 @@ public class WeaponTests
         Assert.NotNull(enemy.transform.Find("BulletHoles(Clone)"));
         Assert.NotNull(revolver.transform.Find("FirePoint/MuzzleFlash(Clone)"));
         Assert.True(revolver.transform.Find("FirePoint").GetComponent<ParticleSystem>().isPlaying);
+        Assert.InRange(GameObject.Find("BulletTrail(Clone)").transform.position.x, player.position.x + 1, 35);
         Game.Run(0.2f);
         Assert.Null(revolver.transform.Find("FirePoint/MuzzleFlash(Clone)"));
         Assert.NotEmpty(Object.FindObjectsOfType<DynamicParticle>());
@@ -75,7 +76,7 @@ public class WeaponTests
         Game.Run(1);
         Input.Release("Fire1");
         Assert.Equal(1, Shots(revolver));
-        for (int i = 0; i < 6; i++) Game.Tap("Fire1");
+        for (int i = 0; i < 6; i++) Game.Tap("Fire1", i % 2 == 0);
         Assert.Equal(6, Shots(revolver));
         Game.Run(3.9f);
         Game.Tap("Fire1");
@@ -119,7 +120,7 @@ public class WeaponTests
     {
         Spear spear = SpearInHand();
         Assert.True(spear.inArm);
-        Game.Tap("Fire1");
+        Game.Tap("Fire1", false);
         Assert.Null(spear.transform.parent);
         Game.Run(0.05f);
         Assert.InRange(spear.transform.rotation.angleZ, 5, 25);
@@ -132,6 +133,8 @@ public class WeaponTests
         Assert.Equal(stuck, spear.transform.position);
         Game.Run(3.5f);
         Assert.True(spear == null);
+        Game.Tap("Fire1");
+        Assert.Single(Game.Player.transform.Find("AttackArm").GetComponent<AudioSource>().played);
     }
 
     [Fact]

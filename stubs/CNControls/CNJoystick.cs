@@ -8,8 +8,15 @@ public class CNAbstractController : MonoBehaviour
     // Fires every frame while the stick is off centre, with its position and the controller.
     public event System.Action<Vector3, CNAbstractController> ControllerMovedEvent;
 
+    // Fires when the finger lets go of the stick.
+    public event System.Action<CNAbstractController> FingerLiftedEvent;
+
     // The host's touch: a position in -1..1 on each axis; zero lets go.
-    public void Touch(float x, float y) { stick = new Vector3(x, y, 0); }
+    public void Touch(float x, float y)
+    {
+        if (x == 0 && y == 0 && stick != Vector3.zero && FingerLiftedEvent != null) FingerLiftedEvent(this);
+        stick = new Vector3(x, y, 0);
+    }
 
     public float GetAxis(string axisName) => axisName == "Horizontal" ? stick.x : axisName == "Vertical" ? stick.y : 0f;
 

@@ -129,7 +129,7 @@ namespace UnityEngine
             public Vector2 point;
         }
 
-        static Dictionary<(Collider2D, Collider2D), Contact> contacts = new Dictionary<(Collider2D, Collider2D), Contact>();
+        static Dictionary<(Collider2D, Collider2D, bool), Contact> contacts = new Dictionary<(Collider2D, Collider2D, bool), Contact>();
         static List<Collider2D> colliders = new List<Collider2D>();
         static int collidersVersion = -1;
 
@@ -175,7 +175,7 @@ namespace UnityEngine
                     if (b.body != a.body && !b.collider.isTrigger && !Ignored(a, b)) Solve(a, b, dt);
             foreach (Shape s in shapes) s.collider.Bounds(out s.min, out s.max);
 
-            var now = new Dictionary<(Collider2D, Collider2D), Contact>();
+            var now = new Dictionary<(Collider2D, Collider2D, bool), Contact>();
             shapes.Sort((p, q) => p.min.x.CompareTo(q.min.x));
             for (int i = 0; i < shapes.Count; i++)
                 for (int j = i + 1; j < shapes.Count && shapes[j].min.x <= shapes[i].max.x + Touch; j++)
@@ -186,7 +186,7 @@ namespace UnityEngine
                     Vector2 lo = new Vector2(Mathf.Max(a.min.x, b.min.x), Mathf.Max(a.min.y, b.min.y));
                     Vector2 hi = new Vector2(Mathf.Min(a.max.x, b.max.x), Mathf.Min(a.max.y, b.max.y));
                     if (hi.x - lo.x < -Touch || hi.y - lo.y < -Touch) continue;
-                    var key = a.collider.id < b.collider.id ? (a.collider, b.collider) : (b.collider, a.collider);
+                    var key = a.collider.id < b.collider.id ? (a.collider, b.collider, trigger) : (b.collider, a.collider, trigger);
                     now[key] = new Contact { a = a, b = b, trigger = trigger, point = (lo + hi) / 2 };
                 }
             var before = contacts;
