@@ -31,6 +31,7 @@ public static class NightScene
 
         Transform player = Prefab(Character("Player", "Player", "Player", Layer("Enemy") | Layer("Default"), bulletHoles, typeof(Player), typeof(Pocket), typeof(Platformer2DUserControl)));
         Make("Arm", player, 0.1f, 0.2f, "Untagged", "Player", typeof(ArmRotation));
+        Set(player.GetComponent<PlatformerCharacter2D>(), "airControl", true);
         Transform enemy = Prefab(Enemy("Enemy", "Enemy", "Enemy", typeof(EnemyAI), bulletHoles));
         Transform littleEnemy = Prefab(Enemy("LittleEnemy", "Enemy", "Enemy", typeof(EnemyAI), bulletHoles));
         littleEnemy.GetComponent<Enemy>().smallCharacter = true;
@@ -54,7 +55,7 @@ public static class NightScene
         // The scene.
         Transform start = Make("StartGamePoint", null, 0, 16).transform;
         Transform spawn = Make("SpawnPoint", null, 0, 1).transform;
-        foreach (float x in new[] { -30f, 30f }) Make("EnemySpawnPoint", null, x, 1, "EnemySpawnPoint");
+        foreach (float x in new[] { 30f, 35f }) Make("EnemySpawnPoint", null, x, 1, "EnemySpawnPoint");
         foreach (float x in new[] { -20f, -12f, 12f, 18f }) Make("IngredientSpawnPoint", null, x, 1, "IngredientSpawnPoint");
         Make("AlliesSpawnPoint", null, -22, 1, "AlliesSpawnPoint");
         foreach (float x in new[] { -8f, 9f }) Make("ClocksSpawnPoint", null, x, 0.8f, "ClocksSpawnPoint");
@@ -91,7 +92,7 @@ public static class NightScene
         foreach (float x in new[] { -50f, 50f }) Box(Make("Wall", null, x, 5, "Untagged", "Ground"), 1, 10);
         Box(Make("Ladder", null, -46, 3, "Untagged", "Ladder"), 1, 6, true);
         Box(Make("Stairs", null, 44, 1, "Stairs", "Stairs"), 3, 2, true);
-        Box(Make("Obstacle", null, -15, 0.4f, "Untagged", "Ground"), 1, 0.8f);
+        Box(Make("Obstacle", null, -43, 0.4f, "Untagged", "Ground"), 1, 0.8f);
         Bakery("DonutsBakery", -25);
         Bakery("PaczkisBakery", 25);
 
@@ -287,6 +288,6 @@ public static class NightScene
         DoorSystem system = door.GetComponent<DoorSystem>();
         system.front = front; system.openSound = new[] { Clip("doorOpen") }; system.closeSound = new[] { Clip("doorClose") };
         Make("door", door.transform, 0, 0, "Untagged", "Ignore Raycast", typeof(SpriteRenderer)).transform.localScale = new Vector3(front ? 1 : 0.15f, 1, 1);
-        Box(Make("doorCollider", door.transform), 0.3f, 2, front);
+        Box(Make("doorCollider", door.transform, 0, 0, "Untagged", front ? "Ignore Raycast" : "Default"), 0.3f, 2, front);
     }
 }

@@ -111,6 +111,7 @@ public class EnemyTests
     {
         QuietNight(-40);
         Enemy enemy = Spawn(0, -12);
+        Game.Find("Obstacle").transform.position = new Vector3(-15, 0.4f, 0);
         Object.Instantiate(GameMaster.instance.Ingredients[1], new Vector3(-19, 0.3f, 0), Quaternion.identity);
         float top = 0;
         for (int i = 0; i < 120; i++) { Game.Run(1 / 60f); top = Mathf.Max(top, enemy.transform.position.y); }

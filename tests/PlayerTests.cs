@@ -39,19 +39,19 @@ public class PlayerTests
     [Fact]
     public void Crouching_walks_slower_and_stays_down_under_a_low_ceiling()
     {
-        Transform player = PlayerAt(-44, 1);
+        Transform player = PlayerAt(-42, 1);
         var ceiling = new GameObject("Low") { layer = LayerMask.NameToLayer("Ground") };
-        ceiling.transform.position = new Vector3(-40, 1.5f, 0);
+        ceiling.transform.position = new Vector3(-38, 1.5f, 0);
         ceiling.AddComponent<BoxCollider2D>().size = new Vector2(4, 0.5f);
         Input.Press("LeftControl");
         Input.SetAxis("Horizontal", 1);
         Game.Run(1);
-        Assert.InRange(player.position.x, -44 + 3.4f, -44 + 3.8f);
+        Assert.InRange(player.position.x, -42 + 3.4f, -42 + 3.8f);
         Input.Release("LeftControl");
         Game.Run(0.5f);
-        Assert.InRange(player.position.x, -44 + 5.1f, -44 + 5.7f);
+        Assert.InRange(player.position.x, -42 + 5.1f, -42 + 5.7f);
         Game.Run(0.5f);
-        Assert.True(player.position.x > -38 + 2);
+        Assert.True(player.position.x > -36 + 2);
     }
 
     [Fact]
@@ -71,6 +71,8 @@ public class PlayerTests
         Game.Tap("Jump");
         Game.Run(0.1f);
         Assert.True(player.GetComponent<Rigidbody2D>().velocity.y > 2);
+        Game.Run(1.5f);
+        Assert.True(player.position.x > -40);
     }
 
     [Fact]

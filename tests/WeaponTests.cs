@@ -43,6 +43,17 @@ public class WeaponTests
     }
 
     [Fact]
+    public void A_shot_from_the_spawn_passes_the_front_door()
+    {
+        Transform player = Armed(0);
+        player.position = new Vector3(0, 0.6f, 0);
+        Enemy enemy = EnemyAt(8);
+        Game.Run(0.1f);
+        Game.Tap("Fire1");
+        Assert.Equal(90, enemy.enemyStats.Health);
+    }
+
+    [Fact]
     public void A_wall_stops_the_shot_and_other_hits_get_the_effect_with_their_tag_sound()
     {
         Transform player = Armed(0);
