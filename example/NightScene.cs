@@ -17,6 +17,8 @@ public static class NightScene
             Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Pocket"), i);
             Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("NoCollision"), i);
         }
+        // Characters of one side pass each other; the player and the allies share the Player layer.
+        foreach (string side in new[] { "Player", "Enemy" }) Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer(side), LayerMask.NameToLayer(side));
 
         // Prefabs and resources.
         Transform bulletHit = Prefab(BulletHit());
@@ -27,6 +29,7 @@ public static class NightScene
             Engine.resources[name] = Prefab(Make(name, null, 0, 0, "Untagged", "NoCollision", typeof(SpriteRenderer))).gameObject;
         GameObject particle = Make("DynamicParticle", null, 0, 0, "Untagged", "Ignore Raycast", typeof(DynamicParticle), typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer));
         particle.GetComponent<CircleCollider2D>().radius = 0.05f;
+        particle.GetComponent<Rigidbody2D>().mass = 0.01f;
         Engine.resources["LiquidPhysics/DynamicParticle"] = Prefab(particle).gameObject;
 
         Transform player = Prefab(Character("Player", "Player", "Player", Layer("Enemy") | Layer("Default"), bulletHoles, typeof(Player), typeof(Pocket), typeof(Platformer2DUserControl)));

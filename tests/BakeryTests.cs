@@ -135,7 +135,8 @@ public class BakeryTests
         Assert.Equal(1, cart.GetComponent<Pocket>().itemsCount);
         AudioSource sound = cart.GetComponent<AudioSource>();
         Assert.Empty(sound.played);
-        cart.GetComponent<Rigidbody2D>().velocity = new Vector2(-8, 0);
+        Game.Player.transform.position = new Vector3(-16, 0.6f, 0);
+        Input.SetAxis("Horizontal", -1);
         Game.Run(2.5f);
         Assert.True(sound.played.Count > 2);
         Assert.Equal(0, cart.GetComponent<Pocket>().itemsCount);

@@ -79,10 +79,21 @@ public class EnemyTests
     }
 
     [Fact]
+    public void An_enemy_that_runs_at_a_standing_player_stops_against_it_and_hits_it()
+    {
+        Transform player = QuietNight(-10);
+        Enemy enemy = Spawn(0, -20);
+        Game.Run(2);
+        Assert.InRange(player.position.x - enemy.transform.position.x, 0.55f, 0.65f);
+        Assert.True(player.GetComponent<Player>().playerStats.Health < 100);
+    }
+
+    [Fact]
     public void J13_an_enemy_fetches_the_nearest_free_ingredient_and_takes_it_to_its_bakery()
     {
         QuietNight(-40);
         Enemy enemy = Spawn(0, 10);
+        Object.Destroy(Game.Find("Musician"));
         Object.Instantiate(GameMaster.instance.Ingredients[1], new Vector3(16, 0.3f, 0), Quaternion.identity);
         Object.Instantiate(GameMaster.instance.Ingredients[2], new Vector3(-10, 0.3f, 0), Quaternion.identity);
         Game.Run(3);

@@ -161,7 +161,9 @@ public class PlayerTests
         Game.Run(0.5f);
         Assert.Equal(1, GameStats.instance.Get("collectedClocks"));
         Assert.True(clock.localScale.x < 0.01f);
+        player.position = clock.position;
         Game.Run(0.6f);
+        Assert.Equal(1, GameStats.instance.Get("collectedClocks"));
         Assert.True(clock == null);
         Assert.Equal("4:29 till morning", Game.Text("Hud/ShowTime"));
     }

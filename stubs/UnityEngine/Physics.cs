@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: a plain 2D physics. Shapes are axis-aligned boxes (rotation
-// ignored, a circle counts as its box), two moving bodies don't push each other apart, but one
-// landing on a heavier one is held on top of it, and a body standing on a fixed shape is slowed by
-// Unity's default friction of 0.4.
+// ignored, a circle counts as its box, a shape scaled to zero touches nothing), two moving bodies
+// push each other apart by their masses, and a body standing on a fixed shape is slowed by Unity's
+// default friction of 0.4.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -119,6 +119,7 @@ namespace UnityEngine
             public Collider2D collider;
             public Rigidbody2D body;
             public Vector2 min, max;
+            public bool solved;
             public bool Dynamic => body != null && !body.isKinematic;
         }
 
@@ -145,7 +146,7 @@ namespace UnityEngine
                 colliders = Engine.Live().OfType<Collider2D>().Where(c => c.HasShape).ToList();
                 collidersVersion = Engine.version;
             }
-            return colliders.Where(c => !c.Dead && c.gameObject.activeInHierarchy);
+            return colliders.Where(c => !c.Dead && c.gameObject.activeInHierarchy && c.transform.lossyScale.x != 0 && c.transform.lossyScale.y != 0);
         }
 
         static IEnumerable<Collider2D> Colliders(int mask) => Colliders().Where(c => (mask & 1 << c.gameObject.layer) != 0);
@@ -171,8 +172,11 @@ namespace UnityEngine
             var shapes = Colliders().Select(c => new Shape { collider = c, body = c.attachedRigidbody }).ToList();
             foreach (Shape s in shapes) s.collider.Bounds(out s.min, out s.max);
             foreach (Shape a in shapes.Where(s => s.Dynamic && !s.collider.isTrigger && !jointed.Contains(s.body)))
+            {
                 foreach (Shape b in shapes)
-                    if (b.body != a.body && !b.collider.isTrigger && !Ignored(a, b)) Solve(a, b, dt);
+                    if (b.body != a.body && !b.collider.isTrigger && !b.solved && !Ignored(a, b)) Solve(a, b, dt);
+                a.solved = true;
+            }
             foreach (Shape s in shapes) s.collider.Bounds(out s.min, out s.max);
 
             var now = new Dictionary<(Collider2D, Collider2D, bool), Contact>();
@@ -202,24 +206,41 @@ namespace UnityEngine
             body.transform.position += (Vector3)by;
         }
 
-        // Pushes a moving body out of a fixed shape along the axis of least overlap, or up out of
-        // a heavier moving one it has landed on, and takes away its speed into it.
+        // Pushes a moving body out of a fixed shape along the axis of least overlap and takes away
+        // its speed into it. Two moving bodies are pushed apart along it, each by the other's share
+        // of their mass, and where they close in both go on at their mass-weighted mean speed.
         static void Solve(Shape a, Shape b, float dt)
         {
             float ox = Mathf.Min(a.max.x, b.max.x) - Mathf.Max(a.min.x, b.min.x);
             float oy = Mathf.Min(a.max.y, b.max.y) - Mathf.Max(a.min.y, b.min.y);
             if (ox <= 0 || oy <= 0) return;
             float dx = Mathf.Sign(a.min.x + a.max.x - b.min.x - b.max.x), dy = Mathf.Sign(a.min.y + a.max.y - b.min.y - b.max.y);
-            Vector2 push;
-            if (b.Dynamic) { if (ox < oy || dy < 0 || b.body.mass <= a.body.mass) return; push = new Vector2(0, oy); }
-            else push = ox < oy ? new Vector2(dx * ox, 0) : new Vector2(0, dy * oy);
-            Move(a.body, push);
-            a.min += push; a.max += push;
+            Vector2 push = ox < oy ? new Vector2(dx * ox, 0) : new Vector2(0, dy * oy);
             Vector2 v = a.body.velocity;
+            if (b.Dynamic)
+            {
+                float total = a.body.mass + b.body.mass, share = total > 0 ? b.body.mass / total : 0.5f;
+                Shift(a, push * share);
+                Shift(b, push * (share - 1));
+                Vector2 w = b.body.velocity, mean = v + (w - v) * share;
+                if ((v.x - w.x) * push.x + (v.y - w.y) * push.y < 0)
+                {
+                    if (ox < oy) v.x = w.x = mean.x; else v.y = w.y = mean.y;
+                    a.body.velocity = v; b.body.velocity = w;
+                }
+                return;
+            }
+            Shift(a, push);
             if (push.x * v.x < 0) v.x = 0;
             if (push.y * v.y < 0) v.y = 0;
-            if (push.y > 0 && !b.Dynamic) v.x = Mathf.Sign(v.x) * Mathf.Max(Mathf.Abs(v.x) - Friction * -gravity.y * dt, 0);
+            if (push.y > 0) v.x = Mathf.Sign(v.x) * Mathf.Max(Mathf.Abs(v.x) - Friction * -gravity.y * dt, 0);
             a.body.velocity = v;
+        }
+
+        static void Shift(Shape s, Vector2 by)
+        {
+            Move(s.body, by);
+            s.min += by; s.max += by;
         }
 
         static void Report(Contact c, string phase)
