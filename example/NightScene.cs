@@ -10,7 +10,7 @@ public static class NightScene
 {
     public static void Build(bool touch)
     {
-        string[] names = { "Default", null, "Ignore Raycast", null, null, null, null, null, "Ground", "Windows", "Building", "Pocket", "NoCollision", "Ladder", "Stairs", "Player", "Enemy" };
+        string[] names = { "Default", null, "Ignore Raycast", null, null, null, null, null, "Ground", "Windows", "Building", "Pocket", "NoCollision", "Ladder", "Stairs", "Player", "Enemy", "Clock" };
         names.CopyTo(Engine.layers, 0);
         for (int i = 0; i < 32; i++)
         {
@@ -19,6 +19,8 @@ public static class NightScene
         }
         // Characters of one side pass each other; the player and the allies share the Player layer.
         foreach (string side in new[] { "Player", "Enemy" }) Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer(side), LayerMask.NameToLayer(side));
+        // Enemies walk through clocks; only the player's side touches them.
+        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Clock"), LayerMask.NameToLayer("Enemy"));
 
         // Prefabs and resources.
         Transform bulletHit = Prefab(BulletHit());
@@ -43,7 +45,7 @@ public static class NightScene
         Set(ally.GetComponent<AllyAI>(), "tagNearestBakery", "DonutsBakeryDoors");
         Transform[] ingredients = new[] { "Flour", "Eggs", "Sugar", "Milk", "Yeast" }.Select(n =>
             Prefab(Box(Make(n, null, 0, 0, "Ingredient", "Default", typeof(Rigidbody2D), typeof(SpriteRenderer)), 0.4f, 0.4f))).ToArray();
-        Transform clock = Prefab(Box(Make("Clock", null, 0, 0, "Clock", "Default", typeof(SpriteRenderer)), 0.5f, 0.5f));
+        Transform clock = Prefab(Box(Make("Clock", null, 0, 0, "Clock", "Clock", typeof(SpriteRenderer)), 0.5f, 0.5f));
         int whatToHit = Layer("Default") | Layer("Ground") | Layer("Enemy");
         Transform trail = Prefab(Make("BulletTrail", null, 0, 0, "Untagged", "NoCollision", typeof(MoveTrail), typeof(SpriteRenderer)));
         Transform revolver = Prefab(Gun("Revolver", 0, 6, whatToHit, bulletHit, bulletHoles, muzzleFlash, trail));
@@ -112,7 +114,7 @@ public static class NightScene
         Door("FrontDoor", 5, true);
 
         Box(Make("Bottle", null, 3, 0.25f, "Glass", "Default", typeof(Destructable), typeof(Rigidbody2D)), 0.2f, 0.5f);
-        Box(Make("Crate", null, -3, 0.5f, "Wood", "Default", typeof(Destructable), typeof(Rigidbody2D)), 1, 1);
+        Box(Make("Crate", null, -3, 0.5f, "Wood", "Ground", typeof(Destructable), typeof(Rigidbody2D)), 1, 1);
         Box(Make("Spear", null, 7, 0.05f, "Weapon", "Default", typeof(Spear), typeof(Rigidbody2D), typeof(AudioSource)), 1f, 0.1f).GetComponent<Spear>().throwSound = Clip("throwSound");
 
         GameObject musician = Character("Musician", "Untagged", "Default", 0, null, typeof(MusicianAI));
@@ -287,7 +289,7 @@ public static class NightScene
 
     static void Door(string name, float x, bool front)
     {
-        GameObject door = Box(Make(name, null, x, 1, "Untagged", "Ignore Raycast", typeof(DoorSystem), typeof(AudioSource)), 3, 2, true);
+        GameObject door = Box(Make(name, null, x, 1, "Untagged", "Ignore Raycast", typeof(DoorSystem), typeof(AudioSource)), 5, 2, true);
         DoorSystem system = door.GetComponent<DoorSystem>();
         system.front = front; system.openSound = new[] { Clip("doorOpen") }; system.closeSound = new[] { Clip("doorClose") };
         Make("door", door.transform, 0, 0, "Untagged", "Ignore Raycast", typeof(SpriteRenderer)).transform.localScale = new Vector3(front ? 1 : 0.15f, 1, 1);

@@ -244,8 +244,6 @@ public class EnemyAI : MonoBehaviour {
 			
 			searchNearestWithTag("Ingredient", true);
 
-			searchingTarget = false;
-
 			nextTimeToSearchIngredient = UnityEngine.Time.time + 2f;
 
 		}
@@ -255,8 +253,6 @@ public class EnemyAI : MonoBehaviour {
 		if(UnityEngine.Time.time > nextTimeToSearchIngredient) {
 			
 			searchNearestWithTag(tagNearestBakery);
-
-			searchingTarget = false;
 
 			nextTimeToSearchIngredient = UnityEngine.Time.time + 2f;
 

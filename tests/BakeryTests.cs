@@ -129,15 +129,15 @@ public class BakeryTests
     public void J17_the_cart_collects_ingredients_rattles_while_moving_and_empties_in_a_bakery()
     {
         Game.Night(enemies: false);
-        Transform cart = Object.Instantiate(UpgradeManager.instance.Upgrades[1], new Vector3(-18, 0.3f, 0), Quaternion.identity);
-        Spawn(0, new Vector3(-18, 1, 0));
+        Transform cart = Object.Instantiate(UpgradeManager.instance.Upgrades[1], Game.Find("UpgradesSpawnPoint").transform.position, Quaternion.identity);
+        Spawn(0, cart.position + Vector3.up);
         Game.Run(0.5f);
         Assert.Equal(1, cart.GetComponent<Pocket>().itemsCount);
         AudioSource sound = cart.GetComponent<AudioSource>();
         Assert.Empty(sound.played);
-        Game.Player.transform.position = new Vector3(-16, 0.6f, 0);
+        Game.Player.transform.position = cart.position + new Vector3(2, 0, 0);
         Input.SetAxis("Horizontal", -1);
-        Game.Run(2.5f);
+        Game.Run(4);
         Assert.True(sound.played.Count > 2);
         Assert.Equal(0, cart.GetComponent<Pocket>().itemsCount);
         Assert.Equal(1, Warehouse("DonutsBakery"));

@@ -106,6 +106,28 @@ public class EnemyTests
     }
 
     [Fact]
+    public void An_enemy_still_takes_a_free_ingredient_after_a_minute_of_night()
+    {
+        QuietNight(-40);
+        Enemy enemy = Spawn(0, 10);
+        Game.Run(60);
+        Object.Instantiate(GameMaster.instance.Ingredients[1], enemy.transform.position + new Vector3(6, -0.3f, 0), Quaternion.identity);
+        Game.Run(5);
+        Assert.Equal(1, enemy.GetComponent<Pocket>().itemsCount);
+    }
+
+    [Fact]
+    public void A_clock_in_an_enemys_way_does_not_stop_it()
+    {
+        QuietNight(-40);
+        Enemy enemy = Spawn(0, 10);
+        Object.Instantiate(GameMaster.instance.Clocks[0], new Vector3(12, 0.8f, 0), Quaternion.identity);
+        Object.Instantiate(GameMaster.instance.Ingredients[1], new Vector3(14, 0.3f, 0), Quaternion.identity);
+        Game.Run(2);
+        Assert.Equal(1, enemy.GetComponent<Pocket>().itemsCount);
+    }
+
+    [Fact]
     public void An_ally_hunts_enemies()
     {
         QuietNight(-40);

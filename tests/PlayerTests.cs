@@ -79,6 +79,7 @@ public class PlayerTests
     public void The_player_rides_a_cart_and_dies_below_minus_15()
     {
         Transform player = PlayerAt(20, 2);
+        Object.Destroy(Game.Find("Musician"));
         var cart = Object.Instantiate(UpgradeManager.instance.Upgrades[1], new Vector3(20, 0.3f, 0), Quaternion.identity);
         Game.Run(0.5f);
         cart.GetComponent<Rigidbody2D>().velocity = new Vector2(4, 0);

@@ -169,7 +169,8 @@ public class WeaponTests
         Assert.Equal(80, enemy.enemyStats.Health);
         Assert.NotNull(enemy.transform.Find("BulletHoles(Clone)"));
         Assert.True(enemy.GetComponent<Rigidbody2D>().velocity.x > 5);
-        EnemyAt(29.2f);
+        Object.Destroy(enemy.gameObject);
+        EnemyAt(27);
         Game.Run(1.5f);
         Assert.True(player.GetComponent<Player>().playerStats.Health < 100);
     }
