@@ -237,7 +237,7 @@ public static class NightScene
         if (holes == null) return go;
         GameObject attackArm = Make("AttackArm", go.transform, 0.2f, 0.1f, "Untagged", layer, typeof(AttackArm), typeof(AudioSource));
         AttackArm script = attackArm.GetComponent<AttackArm>();
-        script.whatToHit = attackMask; script.BulletHolesPrefab = holes; script.attackSound = Clip("attackSound");
+        script.whatToHit = attackMask; script.BulletHolesPrefab = holes; script.attackSound = Clip("attackSound"); script.Damage = 20;
         Make("AttackPoint", attackArm.transform, 0.6f, 0);
         Make("ArmSprite", attackArm.transform, 0, 0, "Untagged", layer, typeof(SpriteRenderer));
         Make("Pocket", go.transform, 0, 0.2f, "Untagged", "Pocket", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().isKinematic = true;

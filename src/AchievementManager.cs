@@ -55,7 +55,7 @@ public class AchievementManager : MonoBehaviour {
         if (instance == null) {
             instance = this;
         } else if (instance != this) {
-            DontDestroyOnLoad (gameObject);
+            Destroy (gameObject);
         }
 
         guiAchievementsParent = GameObject.Find ("GuiCanvas/Menu/Achievements");

@@ -46,6 +46,12 @@ public class AttackArm : MonoBehaviour {
         anim = transform.parent.FindChild ("PlayerSprite").GetComponent<Animator> ();
     }
 
+    void OnDestroy () {
+        if (joystick) {
+            joystick.ControllerMovedEvent -= ControllerMoved;
+        }
+    }
+
     private void ControllerMoved (Vector3 v, CNAbstractController obj) {
         if (player && Time.time > timeToAttack) {
             Attack ();
@@ -96,10 +102,10 @@ public class AttackArm : MonoBehaviour {
             var hitPlayer = hit.transform.GetComponent<Player> ();
             var hitEnemy = hit.transform.GetComponent<Enemy> ();
             if (hitPlayer) {
-                hitPlayer.DamagePlayer (20);
+                hitPlayer.DamagePlayer ((int) Damage);
             }
             if (hitEnemy) {
-                hitEnemy.DamageEnemy (20);
+                hitEnemy.DamageEnemy ((int) Damage);
             }
         }
     }

@@ -16,8 +16,9 @@ public class Camera2DFollow : MonoBehaviour {
     private float nextTimeToSearch;
 
     void Start () {
-        lastTargetPosition = target.position;
-        offsetZ = (transform.position - target.position).z;
+        if (target)
+            lastTargetPosition = target.position;
+        offsetZ = (transform.position - lastTargetPosition).z;
         transform.parent = null;
     }
 

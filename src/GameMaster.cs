@@ -72,7 +72,7 @@ public class GameMaster : MonoBehaviour {
 		if (instance == null) {
 			instance = this;
 		} else if (instance != this) {
-			DontDestroyOnLoad(gameObject);
+			Destroy(gameObject);
 		}
 	}
 	

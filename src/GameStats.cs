@@ -12,7 +12,7 @@ public class GameStats : MonoBehaviour {
 		if (instance == null) {
 			instance = this;
 		} else if (instance != this) {
-			DontDestroyOnLoad (gameObject);
+			Destroy (gameObject);
 		}
 		// Every key must be added before LoadStats, which only reads keys already in the
 		// dictionary.

@@ -9,8 +9,9 @@ public class Monster : MonoBehaviour {
     void Awake () {
         if (instance == null) {
             instance = this;
-        } else if (instance != this) {
             DontDestroyOnLoad (gameObject);
+        } else if (instance != this) {
+            Destroy (gameObject);
         }
     }
 

@@ -22,7 +22,7 @@ public class MusicPlayer : MonoBehaviour
 		}
 		else if (instance != this)
 		{
-			DontDestroyOnLoad(gameObject);
+			Destroy(gameObject);
 		}
 	}
 	

@@ -46,7 +46,7 @@ public class Parallaxing : MonoBehaviour {
 			// Create a target position which is the background's current position with it's target x position
 			Vector3 backgroundTargetPos = new Vector3(backgroundTargetPosX, backgrounds[i].position.y, backgrounds[i].position.z);
 			// Fade between current position and the target position using lerp
-			backgrounds[i].position = Vector3.Lerp(backgrounds[i].position, backgroundTargetPos, smoothing * Time.fixedDeltaTime);
+			backgrounds[i].position = Vector3.Lerp(backgrounds[i].position, backgroundTargetPos, smoothing * Time.deltaTime);
 		}
 		
 		// Set the previousCamPos to the camera's position at the end of the frame

@@ -248,8 +248,9 @@ public class PlatformerCharacter2D : MonoBehaviour {
         }
         else
         {
-            // Off the ladder, gravity is reset on every call, after any stairs change made above.
-            GetComponent<Rigidbody2D>().gravityScale = startingGravityScale;
+            // Off the ladder, gravity is reset on every call, but for the AI on stairs, which set it above.
+            if (!(ai && onStairs))
+                GetComponent<Rigidbody2D>().gravityScale = startingGravityScale;
             anim.SetBool("Climb", false);
         }
 

@@ -23,7 +23,7 @@ public class UpgradeManager : MonoBehaviour {
 		if (UpgradeManager.instance == null) {
 			UpgradeManager.instance = this;
 		} else if (UpgradeManager.instance != this) {
-			DontDestroyOnLoad (this.gameObject);
+			Destroy (this.gameObject);
 		}
 	}
 	

@@ -111,6 +111,13 @@ public class PlayerTests
         Transform camera = Camera.main.transform;
         Assert.InRange(camera.position.x, 5, player.position.x + 3);
         Assert.Equal(-10, camera.position.z, 1);
+
+        // A camera started with no target finds the player and keeps its own depth.
+        var follow = new GameObject("Follow").AddComponent<Camera2DFollow>();
+        follow.transform.position = new Vector3(0, 1, -10);
+        Game.Run(2);
+        Assert.Same(player, follow.target);
+        Assert.Equal(-10, follow.transform.position.z, 1);
     }
 
     [Fact]
