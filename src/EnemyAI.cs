@@ -202,13 +202,13 @@ public class EnemyAI : MonoBehaviour {
 		direction *= 50f*Time.fixedDeltaTime;
 
 		if(path.vectorPath.Count > 3) {
-			bool  d = Physics2D.OverlapCircle(transform.position, jumpPointRadius, jumpOnlyOnLayer);
+			bool  onJumpLayer = Physics2D.OverlapCircle(transform.position, jumpPointRadius, jumpOnlyOnLayer);
 
 			if(UnityEngine.Time.time > nextTimeToJump ) {
 				
 		
 				if(transform.position.y > 0f) {
-					if(nearestObject.y - transform.position.y > 0f && d && allowJump) {
+					if(nearestObject.y - transform.position.y > 0f && onJumpLayer && allowJump) {
 						jump = true;
 						
 						nextTimeToJump = UnityEngine.Time.time + 1.4f;

@@ -287,16 +287,16 @@ public class PlatformerCharacter2D : MonoBehaviour {
 
 	    if (aiJumpPoint)
 	    {
-	        Vector3 theScale2 = aiJumpPoint.localPosition;
-	        theScale2.x *= -1;
-	        aiJumpPoint.localPosition = theScale2;
+	        Vector3 jumpPointPosition = aiJumpPoint.localPosition;
+	        jumpPointPosition.x *= -1;
+	        aiJumpPoint.localPosition = jumpPointPosition;
 	    }
 
         if (attackArm)
         {
-			Vector3 theScale3 = attackArm.localPosition;
-			theScale3.x *= -1;
-			attackArm.localPosition = theScale3;
+			Vector3 attackArmPosition = attackArm.localPosition;
+			attackArmPosition.x *= -1;
+			attackArm.localPosition = attackArmPosition;
 
 			theScale = attackArm.localScale;
 			theScale.x *= -1;
