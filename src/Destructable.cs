@@ -21,11 +21,11 @@ public class Destructable : MonoBehaviour {
     public void DamageEffectByTag(string tag) {
         switch (tag) {
             case "Wood":
-                Instantiate((GameObject)Resources.Load("DamageWood"), transform.position, transform.rotation);
+                Instantiate(Resources.Load("DamageWood"), transform.position, transform.rotation);
                 break;
 
             case "Glass":
-                Instantiate((GameObject)Resources.Load("DamageGlass"), transform.position, transform.rotation);
+                Instantiate(Resources.Load("DamageGlass"), transform.position, transform.rotation);
                 break;
 
             case "Metal":
